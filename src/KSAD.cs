@@ -107,7 +107,7 @@ namespace IXBERO
                 adUnitId = mAdUnitId
             };
 
-            String id = KSAD.KSCreateRewardedVideoAd(JsonMapper.ToJson<PositionObj>(conf));
+            String id = KSAD.KSCreateRewardedVideoAd(JsonMapper.ToJson(conf));
             // A null id leaves the ad unregistered with a null callbackId, so Show passes null and
             // OnDestroy does nothing.
             if (id != null)
@@ -117,6 +117,10 @@ namespace IXBERO
             }
         }
     }
+
+    public delegate void ADShowResultCallBack(ADShowResult result);
+
+    public delegate void ADCloseResultCallBack(ADCloseResult result);
 
     public class ADShowResult
     {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using LitJson;
 using UnityEngine;
+using static IXBERO.KSBase;
 
 namespace IXBERO
 {
@@ -122,6 +123,16 @@ namespace IXBERO
 
         }
 
+    }
+
+    /// <summary>
+    /// Host replies for a login or session check, routed by KSSDKManagerHandler through KSLogin.Dict.
+    /// </summary>
+    public interface ILoginCallback
+    {
+        void loginCallBack(string msg);
+
+        void checkSessionBack(string msg);
     }
 
     public class KSLoginRes

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using LitJson;
 using UnityEngine;
+using static IXBERO.KSBase;
 
 namespace IXBERO
 {
@@ -69,6 +70,14 @@ namespace IXBERO
 
     }
     
+    /// <summary>
+    /// Host reply for a payment, routed by KSSDKManagerHandler through KSPay.Dict.
+    /// </summary>
+    public interface IPayCallback
+    {
+        void payCallBack(string msg);
+    }
+
     [Serializable]
     public class KSPayParam
     {

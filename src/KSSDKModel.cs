@@ -4,16 +4,6 @@ using UnityEngine;
 namespace IXBERO
 {
     /**
-     * 通用错误回调
-     */
-    [Serializable]
-    public class KSTextResponse
-    {
-        public string callbackId;
-        public string errMsg;
-    }
-
-    /**
      * 消息对象
      * 
      * 
@@ -30,31 +20,6 @@ namespace IXBERO
          public int callbackId;//对应js请求id
          public string type;//回调类型：success、fail、complete
          public string res;//回调参数
-    }
-
-    /**
-     * 方法基础类
-     */
-    public class KSBaseResponse
-    {
-        public string errMsg;
-    }
-
-    /**
-     * 通用回调对象定义
-     */
-    [Serializable]
-    public class KSJSCallback
-    {
-        /// <summary>
-        /// These are properties rather than fields, which suits LitJson's JsonMapper; Unity's
-        /// JsonUtility serialises only fields and would leave them empty.
-        /// </summary>
-        public string callbackId { get; set; }
-
-        public string type { get; set; }
-
-        public string res { get; set; }
     }
 
     public class KSErrorCode

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using LitJson;
+using static IXBERO.KSBase;
 
 namespace IXBERO
 {

@@ -26,6 +26,20 @@ namespace IXBERO
         public int passwordDataLength;
     }
 
+    /// <summary>
+    /// What a connect attempt gave; RakNetProxy.ConnectCallback maps the host's codes 0 to 4 onto
+    /// the first five and any other code onto the last.
+    /// </summary>
+    public enum ConnectionAttemptResult
+    {
+        CONNECTION_ATTEMPT_STARTED,
+        INVALID_PARAMETER,
+        CANNOT_RESOLVE_DOMAIN_NAME,
+        ALREADY_CONNECTED_TO_ENDPOINT,
+        CONNECTION_ATTEMPT_ALREADY_IN_PROGRESS,
+        SECURITY_INITIALIZATION_FAILED
+    }
+
     [Serializable]
     public class SocketDescriptorJson
     {
