@@ -347,7 +347,11 @@ namespace IXBERO {
         /// has to parse it back.
         /// </summary>
         public void SetStorageSync<T>(string key, T data){
-            string dataStr = JsonMapper.ToJson(data);
+            // A plain number or string is JSON text too; LitJson's checking writer refuses one at
+            // the top level.
+            JsonWriter writer = new JsonWriter { Validate = false };
+            JsonMapper.ToJson(data, writer);
+            string dataStr = writer.ToString();
             KS_SetStorageSync(key, dataStr);
         }
         public string GetStorageSync(string key){
