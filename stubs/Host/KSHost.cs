@@ -14,7 +14,7 @@ using UnityEngine;
 
 namespace HostStandIn
 {
-    public static unsafe partial class KSHost
+    public static partial class KSHost
     {
         [DllImport("__Internal")]
         private static extern void KSHost_Bind(string name, IntPtr to);
@@ -100,7 +100,7 @@ namespace HostStandIn
 
         public static void ShowApp()
         {
-            Event("show", "_OnShowCallback", new { showFrom = LaunchScene, scene = LaunchScene, query = LaunchQuery });
+            Event("show", "_OnShowCallback", Launch());
         }
 
         private static void Send(string method, object value)
@@ -166,7 +166,7 @@ namespace HostStandIn
 
         private static JsonData Field(JsonData data, string key)
         {
-            return data != null && data.IsObject && data.ContainsKey(key) ? data[key] : null;
+            return data.ContainsKey(key) ? data[key] : null;
         }
 
         private static string Text(JsonData data, string key)
@@ -180,6 +180,10 @@ namespace HostStandIn
             return value == null ? otherwise : value.IsDouble ? (double)value : value.IsLong ? (long)value : (int)value;
         }
 
+        /// <summary>
+        /// For a pointer that was made from a delegate, .NET gives that delegate back; holding it
+        /// keeps the pointer valid.
+        /// </summary>
         private static IntPtr Keep(IntPtr callback)
         {
             registered.Add(Marshal.GetDelegateForFunctionPointer(callback, typeof(Action)));
@@ -201,8 +205,13 @@ namespace HostStandIn
         [UnmanagedCallersOnly]
         private static void KSInitializeSDK(IntPtr version) => Send("Inited", 1);
 
+        private static object Launch()
+        {
+            return new { showFrom = LaunchScene, scene = LaunchScene, query = LaunchQuery };
+        }
+
         [UnmanagedCallersOnly]
-        private static IntPtr KSGetLaunchOptionSync() => R(JsonMapper.ToJson(new { showFrom = LaunchScene, scene = LaunchScene, query = LaunchQuery }));
+        private static IntPtr KSGetLaunchOptionSync() => R(JsonMapper.ToJson(Launch()));
 
         [UnmanagedCallersOnly]
         private static IntPtr KSGetUserDataPath() => R(Path.Combine(DataPath, "usr"));

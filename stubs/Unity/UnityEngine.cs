@@ -73,9 +73,9 @@ namespace UnityEngine
     public static class Application
     {
         /// <summary>
-        /// A program that hosts the SDK is always playing; a test may say otherwise.
+        /// A program that hosts the SDK is always playing.
         /// </summary>
-        public static bool isPlaying { get; set; } = true;
+        public static bool isPlaying => true;
 
         public static string unityVersion => "stand-in";
     }
