@@ -421,11 +421,11 @@ namespace IXBERO
         /// <summary>
         /// 文件最近一次被访问的时间戳（以毫秒为单位），下面type: file才会有此值。
         /// </summary>
-        public uint lastAccessedTime;
+        public long lastAccessedTime;
         /// <summary>
         /// 文件最近一次被修改的时间戳（以毫秒为单位），下面type: file才会有此值
         /// </summary>
-        public uint lastModifiedTime;
+        public long lastModifiedTime;
     }
 
     public class KSStat

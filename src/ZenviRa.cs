@@ -197,8 +197,9 @@ namespace IXBERO
                 length = length
             };
             // Every listener gets the same result object and the same buffer, so a change one
-            // handler makes is seen by the handlers after it.
-            foreach (Action<RaKNetReceiveResult> item in RakActionList)
+            // handler makes is seen by the handlers after it. The loop runs over a copy, so a
+            // handler may call OnReceive or OffReceive while a packet is dispatched.
+            foreach (Action<RaKNetReceiveResult> item in RakActionList.ToArray())
             {
                 item(result);
             }

@@ -29,6 +29,7 @@ namespace IXBERO.Tests
             KSStatResponse stat = null, one = null;
             KS.GetFileSystemManager().Stat(new KSStatOption { path = dir, success = r => stat = r });
             KS.GetFileSystemManager().Stat(new KSStatOption { path = text, recursive = false, success = r => one = r });
+            long modified = new DateTimeOffset(File.GetLastWriteTimeUtc(text)).ToUnixTimeMilliseconds();
             bool accessed = false;
             KS.GetFileSystemManager().Access(new AccessParam { path = text, success = r => accessed = true });
             KS.GetFileSystemManager().Unlink(new UnlinkParam { filePath = text, fail = fail });
@@ -44,6 +45,7 @@ namespace IXBERO.Tests
             Assert.Equal(new byte[] { 1, 2 }, part.binData);
             Assert.Equal(4, stat.stats.Count);
             Assert.Equal(6, one.one_stat.size);
+            Assert.Equal(modified, one.one_stat.lastModifiedTime);
             Assert.True(accessed);
             Assert.NotNull(missing);
             Assert.False(File.Exists(text));

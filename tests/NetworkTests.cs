@@ -70,7 +70,10 @@ namespace IXBERO.Tests
             var results = new List<ConnectionAttemptResult>();
             proxy.Connect(new ConnectParams { address = "localhost", remotePort = (ushort)((IPEndPoint)peer.Client.LocalEndPoint).Port }, results.Add);
             byte[] received = null;
+            Action<RaKNetReceiveResult> once = null;
+            once = r => proxy.OffReceive(once);
             Action<RaKNetReceiveResult> onReceive = r => received = r.BYTE;
+            proxy.OnReceive(once);
             proxy.OnReceive(onReceive);
             proxy.Send(new byte[] { 1, 2, 3 }, 3);
 

@@ -50,8 +50,8 @@ namespace HostStandIn
             {
                 mode = (int)info.UnixFileMode | (info is DirectoryInfo ? 0x4000 : 0x8000),
                 size = info is FileInfo file ? (int)file.Length : 0,
-                lastAccessedTime = (uint)new DateTimeOffset(info.LastAccessTimeUtc).ToUnixTimeSeconds(),
-                lastModifiedTime = (uint)new DateTimeOffset(info.LastWriteTimeUtc).ToUnixTimeSeconds(),
+                lastAccessedTime = new DateTimeOffset(info.LastAccessTimeUtc).ToUnixTimeMilliseconds(),
+                lastModifiedTime = new DateTimeOffset(info.LastWriteTimeUtc).ToUnixTimeMilliseconds(),
             };
         }
 
