@@ -61,8 +61,8 @@ namespace IXBERO
 
         public void loginCallBack(string msg)
         {
-            // When the message does not parse, res is null and the else branch reads res.errCode,
-            // which throws.
+            // When the message does not parse, res is null and the error is reported as
+            // UNKNOWN_ERROR with the raw message.
             KSLoginResult res = JsonMapper.ToObject<KSLoginResult>(msg);
             if (res != null && res.errCode == KSErrorCode.CODE_SUCCESS)
             {
@@ -79,7 +79,7 @@ namespace IXBERO
                 {
                     // Only an errCode equal to CODE_SUCCESS (1) counts as success; any other code
                     // is passed through to the caller unchanged.
-                    errCB(res.errCode, res.errMsg);
+                    errCB(res != null ? res.errCode : KSErrorCode.UNKNOWN_ERROR, res != null ? res.errMsg : msg);
                 }
             }
         }

@@ -36,13 +36,14 @@ namespace IXBERO
                 String id = KSShareToJS(JsonMapper.ToJson(param));
                 KSShare share = new KSShare(successCB, errorCB);
                 share.callbackId = id;
-                // Entries are never removed, and Add throws if the same id comes back twice.
+                // The entry is removed when the host replies; Add throws if the same id is still held.
                 Dict.Add(id, share);
             }
         }
 
         public void shareCallBack(string msg)
         {
+            Dict.Remove(callbackId);
             KSShareResult res = JsonMapper.ToObject<KSShareResult>(msg);
             if (res != null && res.type == "success")
             {
