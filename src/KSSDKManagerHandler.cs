@@ -68,16 +68,16 @@ namespace IXBERO {
         [DllImport("__Internal", EntryPoint = "KS_RegisterUDPSocketOnMessageCallback")]
         public static extern void KS_RegisterUDPSocketOnMessageCallback(UDPSocketOnMessageCallback callback);
         [DllImport("__Internal", EntryPoint = "KS_RegisterRadNetOnMessageCallback")]
-        public static extern void KS_RegisterRadNetOnMessageCallback(RadNetOnMessageCallback callback);
+        public static extern void KS_RegisterRakNetOnMessageCallback(RakNetOnMessageCallback callback);
         [DllImport("__Internal", EntryPoint = "KS_RegisterRadNetOnConnectCallback")]
-        public static extern void KS_RegisterRadNetOnConnectCallback(RadNetOnConnectCallback callback);
+        public static extern void KS_RegisterRakNetOnConnectCallback(RakNetOnConnectCallback callback);
         [DllImport("__Internal", EntryPoint = "KS_RegisterRadNetOnLastPingCallback")]
-        public static extern void KS_RegisterRadNetOnLastPingCallback(RadNetOnLastPingCallback callback);
+        public static extern void KS_RegisterRakNetOnLastPingCallback(RakNetOnLastPingCallback callback);
         private Dictionary<string, KSUDPSocket> KSUDPSocketDictionary = new Dictionary<string, KSUDPSocket>();
 
-        public delegate void RadNetOnConnectCallback(int instanceID, int callbackId, int result);
-        public delegate void RadNetOnLastPingCallback(int instanceID, int callbackId, int result);
-        public delegate void RadNetOnMessageCallback(int instanceID, IntPtr messagePtr, int messageSize);
+        public delegate void RakNetOnConnectCallback(int instanceID, int callbackId, int result);
+        public delegate void RakNetOnLastPingCallback(int instanceID, int callbackId, int result);
+        public delegate void RakNetOnMessageCallback(int instanceID, IntPtr messagePtr, int messageSize);
         public delegate void UDPSocketOnMessageCallback(string instanceID, IntPtr messagePtr, int messageSize, IntPtr localInfoPtr, IntPtr remoteInfoPtr);
 
         public static KSSDKManagerHandler Instance
@@ -120,9 +120,9 @@ namespace IXBERO {
         /// finds its handler.
         /// </summary>
         public void InitSDK(System.Action<int> callback){
-            KS_RegisterRadNetOnMessageCallback(_RadNetOnMessageCallback);
-            KS_RegisterRadNetOnConnectCallback(_RadNetOnConnectCallback);
-            KS_RegisterRadNetOnLastPingCallback(_RadNetOnLastPingCallback);
+            KS_RegisterRakNetOnMessageCallback(_RakNetOnMessageCallback);
+            KS_RegisterRakNetOnConnectCallback(_RakNetOnConnectCallback);
+            KS_RegisterRakNetOnLastPingCallback(_RakNetOnLastPingCallback);
             KS_RegisterUDPSocketOnMessageCallback(_UDPSocketOnMessageCallback);
             this.initCallback = callback;
             KSInitializeSDK(Application.unityVersion);
@@ -630,14 +630,14 @@ namespace IXBERO {
         /// Native callbacks are static, so they reach the networking manager through its static
         /// instance, which must exist before any connection reply arrives.
         /// </summary>
-        [AOT.MonoPInvokeCallback(typeof(RadNetOnConnectCallback))]
-        public static void _RadNetOnConnectCallback(int instanceID, int callbackId, int result)
+        [AOT.MonoPInvokeCallback(typeof(RakNetOnConnectCallback))]
+        public static void _RakNetOnConnectCallback(int instanceID, int callbackId, int result)
         {
             RakNetHandlerManger.instance.ConnectCallback(instanceID, callbackId, result);
         }
 
-        [AOT.MonoPInvokeCallback(typeof(RadNetOnLastPingCallback))]
-        public static void _RadNetOnLastPingCallback(int instanceID, int callbackId, int result)
+        [AOT.MonoPInvokeCallback(typeof(RakNetOnLastPingCallback))]
+        public static void _RakNetOnLastPingCallback(int instanceID, int callbackId, int result)
         {
             RakNetHandlerManger.instance.LastPingCallback(instanceID, callbackId, result);
         }
@@ -646,8 +646,8 @@ namespace IXBERO {
         /// The message bytes are copied out of native memory before being forwarded together with
         /// their size.
         /// </summary>
-        [AOT.MonoPInvokeCallback(typeof(RadNetOnMessageCallback))]
-        public static void _RadNetOnMessageCallback(int instanceID, IntPtr messagePtr, int messageSize)
+        [AOT.MonoPInvokeCallback(typeof(RakNetOnMessageCallback))]
+        public static void _RakNetOnMessageCallback(int instanceID, IntPtr messagePtr, int messageSize)
         {
             byte[] message = new byte[messageSize];
             Marshal.Copy(messagePtr, message, 0, messageSize);

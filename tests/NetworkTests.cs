@@ -119,10 +119,10 @@ namespace IXBERO.Tests
             int instance = Private<int>(proxy, "id");
             results.Clear();
             proxy.Connect(new ConnectParams { address = Loopback, remotePort = port }, results.Add);
-            KSSDKManagerHandler._RadNetOnConnectCallback(instance, Private<int>(typeof(RakNetProxy), "CallbackId"), 9);
+            KSSDKManagerHandler._RakNetOnConnectCallback(instance, Private<int>(typeof(RakNetProxy), "CallbackId"), 9);
             var pings = new List<int>();
             proxy.GetLastPing(pings.Add);
-            KSSDKManagerHandler._RadNetOnLastPingCallback(instance, Private<int>(typeof(RakNetProxy), "CallbackId"), 42);
+            KSSDKManagerHandler._RakNetOnLastPingCallback(instance, Private<int>(typeof(RakNetProxy), "CallbackId"), 42);
             Frames();
             Assert.Equal(new[] { ConnectionAttemptResult.SECURITY_INITIALIZATION_FAILED }, results);
             Assert.Equal(new[] { 42 }, pings);
