@@ -49,14 +49,14 @@ namespace IXBERO
         #region jslib
         [DllImport("__Internal")]
         private static extern void KS_ShowKeyboard(
-            [In] String obj0,
-            [In] String obj1
+            [In] String conf,
+            [In] String callbackId
         );
 
         [DllImport("__Internal")]
         private static extern void KS_HideKeyboard(
-            [In] String obj0,
-            [In] String obj1
+            [In] String conf,
+            [In] String callbackId
         );
 
         [DllImport("__Internal")]
@@ -280,7 +280,7 @@ namespace IXBERO
         /// </summary>
         private Action<OnKeyboardInputListenerResult> mInputListener;
         private Action<OnKeyboardInputListenerResult> mCompleteListener;
-        private Action<OnKeyboardInputListenerResult> mComfirmListener;
+        private Action<OnKeyboardInputListenerResult> mConfirmListener;
 
         /// <summary>
         /// Entry point for the host's complete event. Empty messages are dropped, and every
@@ -342,7 +342,7 @@ namespace IXBERO
         {
             if (string.IsNullOrEmpty(msg)) return;
             OnKeyboardInputListenerResult obj = JsonMapper.ToObject<OnKeyboardInputListenerResult>(msg);
-            mComfirmListener?.Invoke(obj);
+            mConfirmListener?.Invoke(obj);
         }
 
         /// <summary>
@@ -352,11 +352,11 @@ namespace IXBERO
         public void OnKeyboardConfirm(Action<OnKeyboardInputListenerResult> result)
         {
             // Same subscribe-on-first-listener rule as OnKeyboardComplete.
-            if (mComfirmListener == null)
+            if (mConfirmListener == null)
             {
                 KS_OnKeyboardConfirm();
             }
-            mComfirmListener += result;
+            mConfirmListener += result;
         }
 
         /// <summary>
@@ -368,14 +368,14 @@ namespace IXBERO
             // Same removal rules as OffKeyboardComplete.
             if (result == null)
             {
-                mComfirmListener = null;
+                mConfirmListener = null;
             }
             else
             {
-                mComfirmListener -= result;
+                mConfirmListener -= result;
             }
 
-            if (mComfirmListener != null)
+            if (mConfirmListener != null)
             {
                 return;
             }
