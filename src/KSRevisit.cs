@@ -34,7 +34,7 @@ namespace IXBERO
                 KSRevisitOptionList = new Dictionary<string, KSRevisitOption>();
             }
             //获取唯一key
-            string callbackId = KSSDKManagerHandler.GetCallbackId<KSRevisitOption>(KSRevisitOptionList);
+            string callbackId = KSSDKManagerHandler.GetCallbackId(KSRevisitOptionList);
             // A separate copy is stored, so that RevisitCallBack can clear the stored delegates
             // without touching the caller's option.
             KSRevisitOption ksOption = new KSRevisitOption()
@@ -67,7 +67,7 @@ namespace IXBERO
                 KSRevisitOptionList = new Dictionary<string, KSRevisitOption>();
             }
             //获取唯一key
-            string callbackId = KSSDKManagerHandler.GetCallbackId<KSRevisitOption>(KSRevisitOptionList);
+            string callbackId = KSSDKManagerHandler.GetCallbackId(KSRevisitOptionList);
             KSRevisitOption ksOption = new KSRevisitOption()
             {
                 success = option.success,
@@ -99,7 +99,7 @@ namespace IXBERO
                 KSRevisitOptionList = new Dictionary<string, KSRevisitOption>();
             }
             //获取唯一key
-            string callbackId = KSSDKManagerHandler.GetCallbackId<KSRevisitOption>(KSRevisitOptionList);
+            string callbackId = KSSDKManagerHandler.GetCallbackId(KSRevisitOptionList);
             KSRevisitOption ksOption = new KSRevisitOption()
             {
                 success = option.success,
@@ -131,7 +131,7 @@ namespace IXBERO
                 KSRevisitOptionList = new Dictionary<string, KSRevisitOption>();
             }
             //获取唯一key
-            string callbackId = KSSDKManagerHandler.GetCallbackId<KSRevisitOption>(KSRevisitOptionList);
+            string callbackId = KSSDKManagerHandler.GetCallbackId(KSRevisitOptionList);
             KSRevisitOption ksOption = new KSRevisitOption()
             {
                 success = option.success,

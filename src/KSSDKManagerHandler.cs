@@ -168,9 +168,6 @@ namespace IXBERO {
                 if(GetStorageInfoOptionList.ContainsKey(callbackId)){
                     GetStorageInfoOption option =  GetStorageInfoOptionList[callbackId];
                     if(type == "complete"){
-                        if(res == null){
-                            res = "";
-                        }
                         option.complete?.Invoke(JsonMapper.ToObject<GeneralCallbackResult>(res));
                         option.complete = null;
                     }else{
@@ -272,8 +269,7 @@ namespace IXBERO {
             return JsonMapper.ToObject<LaunchOptions>(KSGetLaunchOptionSync());
         }
         public KSSystemInfo GetSystemInfoSync(){
-            string res = KS_GetSystemInfoSync();
-            return JsonMapper.ToObject<KSSystemInfo>(res);
+            return JsonMapper.ToObject<KSSystemInfo>(KS_GetSystemInfoSync());
         }
         /// <summary>
         /// The copy stored under the callback id keeps the caller's delegates, so later changes to
@@ -339,8 +335,7 @@ namespace IXBERO {
             KS_GetStorageInfo(res, callbackId);
         }
         public GetStorageInfoSyncOption GetStorageInfoSync(){
-            string res = KS_GetStorageInfoSync();
-            return JsonMapper.ToObject<GetStorageInfoSyncOption>(res);
+            return JsonMapper.ToObject<GetStorageInfoSyncOption>(KS_GetStorageInfoSync());
         }
         /// <summary>
         /// The value is stored as JSON text. GetStorageSync returns that raw string, so the caller
@@ -355,8 +350,7 @@ namespace IXBERO {
             KS_SetStorageSync(key, dataStr);
         }
         public string GetStorageSync(string key){
-            string res = KS_GetStorageSync(key);
-            return res;
+            return KS_GetStorageSync(key);
         }
         /// <summary>
         /// Same registration pattern as GetStorageInfo, with replies handled in
@@ -493,9 +487,9 @@ namespace IXBERO {
         /// </summary>
         public KSUDPSocket CreateUDPSocket() {
             string instanceID = KS_CreateUDPSocket();
-            KSUDPSocket kSUDPSocket = new KSUDPSocket(instanceID);
-            KSUDPSocketDictionary.Add(instanceID, kSUDPSocket);
-            return kSUDPSocket;
+            KSUDPSocket socket = new KSUDPSocket(instanceID);
+            KSUDPSocketDictionary.Add(instanceID, socket);
+            return socket;
         }
 
         public void _UDPSocketOnCloseCallback(string msg) {
@@ -784,10 +778,10 @@ namespace IXBERO {
         /// </summary>
         public void OnLoginCallBack(string msg)
         {
-            KSBaseResponse kSBaseResponse = JsonMapper.ToObject<KSBaseResponse>(msg);
-            if (KSLogin.Dict.ContainsKey(kSBaseResponse.callbackId))
+            KSBaseResponse response = JsonMapper.ToObject<KSBaseResponse>(msg);
+            if (KSLogin.Dict.ContainsKey(response.callbackId))
             {
-                KSLogin.Dict[kSBaseResponse.callbackId].loginCallBack(msg);
+                KSLogin.Dict[response.callbackId].loginCallBack(msg);
             }
         }
 
@@ -797,50 +791,50 @@ namespace IXBERO {
         /// </summary>
         public void CheckSessionCallback(string msg)
         {
-            KSBaseResponse kSBaseResponse = JsonMapper.ToObject<KSBaseResponse>(msg);
-            if (KSLogin.Dict.ContainsKey(kSBaseResponse.callbackId))
+            KSBaseResponse response = JsonMapper.ToObject<KSBaseResponse>(msg);
+            if (KSLogin.Dict.ContainsKey(response.callbackId))
             {
-                KSLogin.Dict[kSBaseResponse.callbackId].checkSessionBack(msg);
+                KSLogin.Dict[response.callbackId].checkSessionBack(msg);
             }
         }
 
         // 视频广告播放失败回调
         public void ADOnVideoErrorCallback(string msg)
         {
-            KSBaseResponse kSBaseResponse = JsonMapper.ToObject<KSBaseResponse>(msg);
-            if (KSAD.Dict.ContainsKey(kSBaseResponse.callbackId))
+            KSBaseResponse response = JsonMapper.ToObject<KSBaseResponse>(msg);
+            if (KSAD.Dict.ContainsKey(response.callbackId))
             {
-                KSAD.Dict[kSBaseResponse.callbackId].ADOnVideoErrorCallback(msg);
+                KSAD.Dict[response.callbackId].ADOnVideoErrorCallback(msg);
             }
         }
 
         // 用户关闭视频广告完成回调
         public void ADOnVideoCloseCallback(string msg)
         {
-            KSBaseResponse kSBaseResponse = JsonMapper.ToObject<KSBaseResponse>(msg);
-            if (KSAD.Dict.ContainsKey(kSBaseResponse.callbackId))
+            KSBaseResponse response = JsonMapper.ToObject<KSBaseResponse>(msg);
+            if (KSAD.Dict.ContainsKey(response.callbackId))
             {
-                KSAD.Dict[kSBaseResponse.callbackId].ADOnVideoCloseCallback(msg);
+                KSAD.Dict[response.callbackId].ADOnVideoCloseCallback(msg);
             }
         }
 
         // 米贝支付回调
         public void PayOnCallback(string msg)
         {
-            KSBaseResponse kSBaseResponse = JsonMapper.ToObject<KSBaseResponse>(msg);
-            if (KSPay.Dict.ContainsKey(kSBaseResponse.callbackId))
+            KSBaseResponse response = JsonMapper.ToObject<KSBaseResponse>(msg);
+            if (KSPay.Dict.ContainsKey(response.callbackId))
             {
-                KSPay.Dict[kSBaseResponse.callbackId].payCallBack(msg);
+                KSPay.Dict[response.callbackId].payCallBack(msg);
             }
         }
 
         /// 分享回调
         public void OnShareCallback(string msg)
         {
-            KSBaseResponse kSBaseResponse = JsonMapper.ToObject<KSBaseResponse>(msg);
-            if (KSShare.Dict.ContainsKey(kSBaseResponse.callbackId))
+            KSBaseResponse response = JsonMapper.ToObject<KSBaseResponse>(msg);
+            if (KSShare.Dict.ContainsKey(response.callbackId))
             {
-                KSShare.Dict[kSBaseResponse.callbackId].shareCallBack(msg);
+                KSShare.Dict[response.callbackId].shareCallBack(msg);
             }
         }
 
